@@ -1,0 +1,11 @@
+namespace rfid_cs
+{
+    /// <summary>
+    /// Byte-backed on/off flag; Off is zero and therefore the default value.
+    /// </summary>
+    public enum TagFocusSetting : byte
+    {
+        Off = 0,
+        On = 1
+    }
+}
