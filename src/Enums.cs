@@ -62,6 +62,7 @@ namespace rfid_cs
         EPC,
         TID,
         User,
+        File_Sys_Memory,
     };
 
     public enum BiStaticAntennaSetting : byte

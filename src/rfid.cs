@@ -232,11 +232,11 @@ namespace rfid_cs
                 onePacketData.tagAccessData.operationID = (DataReplyOperationID)SWAPENDIAN((ushort)onePacketData.tagAccessData.operationID);
                 switch (onePacketData.tagAccessData.operationID)
                 {
-                    case DataReplyOperationID.TagRead:
-                    case DataReplyOperationID.TagWrite:
+                    case DataReplyOperationID.TagReadData:
+                    case DataReplyOperationID.TagWriteData:
                     case DataReplyOperationID.TagLock:
                     case DataReplyOperationID.TagKill:
-                    case DataReplyOperationID.TagErase:
+                    case DataReplyOperationID.TagBlockWrite:
                         switch (onePacketData.tagAccessData.errorCode)
                         {
                             case 0:

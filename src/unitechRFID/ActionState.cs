@@ -1,0 +1,11 @@
+namespace unitechRFID.Params
+{
+    public enum ActionState
+    {
+        Stop,
+        Read,
+        Write,
+        Lock,
+        Kill
+    }
+}
