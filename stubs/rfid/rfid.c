@@ -14,6 +14,10 @@
 /* RESPONSE_ERRCODE and SERIAL_IO_STATUS */
 enum { Success = 0, Busy = 1, Invalidparam = 2, Incorrlen = 0x81, Incorrcrc = 0x82 };
 enum { IoSuccess = 0, IoFailed = -1 };
+/* DataReplyTagAccessErrorCode */
+enum { NoTagFound = 1, TagActionNotReply = 3, InvalidPassword = 4, ZeroKillPassword = 5 };
+/* LockState values from Lock on lock a bank; NoChanged leaves it. */
+enum { Lock = 2, NoChanged = 4 };
 
 #define ANTENNAS 4
 #define PINS 4
@@ -34,6 +38,36 @@ typedef struct { uint8_t number; uint32_t frequency[MAX_FREQ]; } FixedFreqParms;
 typedef struct { uint8_t revision, build, minor, major; } VersionInfoParms;
 typedef struct { uint8_t antennaId; uint16_t powerLevel; uint32_t frequency; } CWParms;
 typedef struct { CWParms cw; uint32_t duration; } TxRandDataParms;
+
+/* Replies go through the caller's callback, during the call, with the parms' custom pointer. */
+typedef int (*ReplyCallback)(uint16_t cmdId, uint8_t *buffer, uint32_t length, void *custom);
+typedef struct { ReplyCallback callback; void *custom; } InventoryParms;
+typedef struct {
+    uint32_t accessPassword;
+    uint8_t memoryBank;
+    uint16_t startAddress;
+    uint8_t wordLength;
+    ReplyCallback callback;
+    void *custom;
+} ReadParms; /* also UserInventoryParms */
+typedef struct {
+    uint32_t accessPassword;
+    uint8_t memoryBank;
+    uint16_t startAddress;
+    uint8_t wordLength;
+    uint16_t *memoryData;
+    ReplyCallback callback;
+    void *custom;
+} WriteParms;
+typedef struct { uint32_t killPassword; ReplyCallback callback; void *custom; } KillParms;
+/* actions: kill password, access password, EPC, TID, User */
+typedef struct { uint32_t accessPassword; uint8_t actions[5]; ReplyCallback callback; void *custom; } LockParms;
+typedef struct {
+    uint8_t mode, target, action, truncate, memoryBank;
+    uint16_t startAddress;
+    uint8_t bitLength;
+    uint8_t *memoryData;
+} SelectParms;
 #pragma pack(pop)
 
 /* The settings a reader starts with, and returns to on a factory reset. */
@@ -74,6 +108,9 @@ static const uint16_t rfModes[] = { 103, 302, 120, 323, 202, 345, 344, 223, 222,
 typedef struct { uint16_t w[MAX_WORDS]; int n; } Bank;
 typedef struct { Bank bank[4]; uint8_t lock[5]; int16_t rssi; int killed; } Tag;
 
+/* A select filter: the parms as given, with a copy of the mask. */
+typedef struct { SelectParms p; uint8_t mask[32]; } Filter;
+
 typedef struct {
     char *port;
     char model[100], serial[100];
@@ -85,6 +122,8 @@ typedef struct {
     Settings s;
     uint32_t baudRate;
     int cw, fwActive, fwSize, fwReceived;
+    Filter filters[MAX_FILTERS];
+    int filterCount;
 } Reader;
 
 typedef struct { Reader *reader; uint32_t baudRate; int open; volatile int cancel; } Handle;
@@ -387,4 +426,176 @@ int rfidStartFwUpdate(void *h, uint8_t mode)
     if (mode > 1 /* YModemUpdateMode */) return Invalidparam;
     r->fwActive = 0;
     return Success;
+}
+
+/* Tag operations */
+
+static int bitOf(const Bank *b, int i) { return (b->w[i / 16] >> (15 - i % 16)) & 1; }
+
+/* A tag answers when it is not killed and, for every select filter, its bank's bits from the
+   filter's bit address equal the mask (MSB first). */
+static int answers(const Reader *r, const Tag *t)
+{
+    if (t->killed) return 0;
+    for (int f = 0; f < r->filterCount; f++) {
+        const SelectParms *p = &r->filters[f].p;
+        const Bank *b = &t->bank[p->memoryBank];
+        if (p->startAddress + p->bitLength > b->n * 16) return 0;
+        for (int i = 0; i < p->bitLength; i++)
+            if (bitOf(b, p->startAddress + i) != ((r->filters[f].mask[i / 8] >> (7 - i % 8)) & 1)) return 0;
+    }
+    return 1;
+}
+
+/* Words big-endian into a packet; returns the byte count. */
+static int putWords(uint8_t *out, const uint16_t *w, int n)
+{
+    for (int i = 0; i < n; i++) {
+        out[2 * i] = w[i] >> 8;
+        out[2 * i + 1] = (uint8_t)w[i];
+    }
+    return 2 * n;
+}
+
+/* One inventory: rounds over the antenna ports that are on, until the round of a NonContinuous
+   inventory ends or a Continuous one is cancelled, then InventoryStatus. With bank < 0 tags are
+   reported as InventoryData (with the TID when FastId is on), else with that bank's words. */
+static int inventory(void *h, ReplyCallback callback, void *custom, int bank, int start, int words)
+{
+    READER(h);
+    uint8_t packet[1024] = { 0 };
+    hd->cancel = 0;
+    if (r->s.tempProtMode && (r->ambientTemp >= r->s.ambientThreshold || r->paTemp >= r->s.paThreshold)) {
+        packet[0] = 1; /* OverTemperatureError */
+        callback(0xD1, packet, 1, custom);
+    } else do {
+        for (uint8_t a = 0; a < ANTENNAS; a++) {
+            if (!r->s.antennaState[a]) continue;
+            if (r->s.notifyAntenna) callback(0xE0, (uint8_t[8]){ a, 0 /* Begin */ }, 2, custom);
+            for (int i = 0; i < r->tagCount; i++) {
+                Tag *t = &r->tags[i];
+                const Bank *epc = &t->bank[1];
+                int epcWords = epc->w[1] >> 11, length;
+                uint16_t cmdId = 0xC0;
+                if (!answers(r, t)) continue;
+                if (epcWords > epc->n - 2) epcWords = epc->n - 2;
+                packet[0] = a;
+                packet[1] = (uint16_t)t->rssi >> 8;
+                packet[2] = (uint8_t)t->rssi;
+                length = 3 + putWords(packet + 3, epc->w + 1, 1 + epcWords);
+                if (bank >= 0) {
+                    if (start + words > t->bank[bank].n) continue;
+                    length += putWords(packet + length, t->bank[bank].w + start, words);
+                    cmdId = 0xC2;
+                } else if (r->s.fastId) {
+                    length += putWords(packet + length, t->bank[2].w, t->bank[2].n);
+                    cmdId = 0xC1;
+                }
+                callback(cmdId, packet, length, custom);
+            }
+            if (r->s.notifyAntenna) callback(0xE0, (uint8_t[8]){ a, 1 /* End */ }, 2, custom);
+        }
+        if (r->s.lbt && r->s.notifyLbt) {
+            uint8_t lbt[8] = { 0 /* NoInterferer */ };
+            memcpy(lbt + 3, &r->s.fixedFreq.frequency[0], 4);
+            callback(0xE1, lbt, 7, custom);
+        }
+        if (r->s.operationMode == 0) usleep(20000);
+    } while (r->s.operationMode == 0 /* Continuous */ && !hd->cancel);
+    packet[0] = 0; /* InventoryDone */
+    callback(0xC7, packet, 1, custom);
+    return Success;
+}
+
+int rfidTagInventory(void *h, InventoryParms *p) { return inventory(h, p->callback, p->custom, -1, 0, 0); }
+
+int rfidTagInventoryUserSpecify(void *h, ReadParms *p)
+{
+    if (p->memoryBank > 3) return Invalidparam;
+    return inventory(h, p->callback, p->custom, p->memoryBank, p->startAddress, p->wordLength);
+}
+
+int rfidCancelOperation(void *h) { READER(h); hd->cancel = 1; return Success; }
+
+int rfidTagSelect(void *h, SelectParms *p)
+{
+    READER(h);
+    if (p->mode > 2 || p->memoryBank > 3) return Invalidparam;
+    if (p->mode != 1 /* Add */) r->filterCount = 0;
+    if (p->mode == 0 /* Clear */) return Success;
+    if (r->filterCount == MAX_FILTERS) return Invalidparam;
+    Filter *f = &r->filters[r->filterCount++];
+    f->p = *p;
+    memcpy(f->mask, p->memoryData, (p->bitLength + 7) / 8);
+    return Success;
+}
+
+/* The 32-bit password at word 0 (kill) or 2 (access) of the Reserved bank. */
+static uint32_t password(const Tag *t, int word) { return (uint32_t)t->bank[0].w[word] << 16 | t->bank[0].w[word + 1]; }
+
+/* The tag an access acts on, and the error it meets before acting: no tag, a wrong access
+   password, a range past the end of the bank. */
+static int target(Reader *r, uint32_t accessPassword, int bank, int start, int words, Tag **tag)
+{
+    *tag = NULL;
+    for (int i = 0; i < r->tagCount && !*tag; i++)
+        if (answers(r, &r->tags[i])) *tag = &r->tags[i];
+    if (!*tag) return NoTagFound;
+    if (accessPassword && accessPassword != password(*tag, 2)) return InvalidPassword;
+    if (bank > 3 || start + words > (*tag)->bank[bank].n) return TagActionNotReply;
+    return 0;
+}
+
+/* One TagAccessData reply: the operation ID big-endian, the error code, the words read. */
+static int accessReply(ReplyCallback callback, void *custom, uint16_t operation, int error, const uint16_t *words, int n)
+{
+    uint8_t packet[600] = { operation >> 8, (uint8_t)operation, error };
+    callback(0xC8, packet, 3 + putWords(packet + 3, words, n), custom);
+    return Success;
+}
+
+int rfidTagRead(void *h, ReadParms *p)
+{
+    READER(h);
+    Tag *t;
+    int error = target(r, p->accessPassword, p->memoryBank, p->startAddress, p->wordLength, &t);
+    return accessReply(p->callback, p->custom, 0x82, error, error ? NULL : t->bank[p->memoryBank].w + p->startAddress, error ? 0 : p->wordLength);
+}
+
+static int writeWords(void *h, WriteParms *p, uint16_t operation)
+{
+    READER(h);
+    Tag *t;
+    int error = target(r, p->accessPassword, p->memoryBank, p->startAddress, p->wordLength, &t);
+    /* The Reserved bank holds the kill password (lock 0), then the access password (lock 1). */
+    int lock = p->memoryBank == 0 ? p->startAddress >= 2 : p->memoryBank + 1;
+    if (!error && t->lock[lock] >= Lock && p->accessPassword != password(t, 2)) error = InvalidPassword;
+    if (!error) {
+        memcpy(t->bank[p->memoryBank].w + p->startAddress, p->memoryData, 2 * p->wordLength);
+        if (p->memoryBank == 1) storeCrc(&t->bank[1]);
+    }
+    return accessReply(p->callback, p->custom, operation, error, NULL, 0);
+}
+
+int rfidTagWrite(void *h, WriteParms *p) { return writeWords(h, p, 0x83); }
+int rfidTagBlockWrite(void *h, WriteParms *p) { return writeWords(h, p, 0x86); }
+
+int rfidTagLock(void *h, LockParms *p)
+{
+    READER(h);
+    Tag *t;
+    int error = target(r, p->accessPassword, 0, 0, 0, &t);
+    for (int i = 0; !error && i < 5; i++)
+        if (p->actions[i] != NoChanged) t->lock[i] = p->actions[i];
+    return accessReply(p->callback, p->custom, 0x84, error, NULL, 0);
+}
+
+int rfidTagKill(void *h, KillParms *p)
+{
+    READER(h);
+    Tag *t;
+    int error = target(r, 0, 0, 0, 0, &t);
+    if (!error) error = !password(t, 0) ? ZeroKillPassword : p->killPassword != password(t, 0) ? InvalidPassword : 0;
+    if (!error) t->killed = 1;
+    return accessReply(p->callback, p->custom, 0x85, error, NULL, 0);
 }
