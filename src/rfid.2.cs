@@ -43,6 +43,9 @@ namespace rfid_cs
                 // Room for wordLength 16-bit words, two bytes each; a wordLength of 3 allocates 6
                 // bytes. StrToWriteData is assumed to fill no more than this.
                 _parms.memoryData = Marshal.AllocHGlobal(_parms.wordLength * 2);
+                // The previous call's custom block is already freed; if StrToWriteData throws, the
+                // finally must not free it again.
+                _parms.custom = IntPtr.Zero;
                 rfid.StrToWriteData(ref _parms, data);
 
                 // The delegate lives in _parms, a field of this instance, so it is not collected

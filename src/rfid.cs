@@ -906,6 +906,9 @@ namespace rfid_cs
                 // This allocation is sized for StrToWriteData, which writes exactly wordLength*2
                 // bytes. It is freed in finally.
                 _parms.memoryData = Marshal.AllocHGlobal(_parms.wordLength * 2);
+                // The previous call's custom block is already freed; if StrToWriteData throws, the
+                // finally must not free it again.
+                _parms.custom = IntPtr.Zero;
                 rfid.StrToWriteData(ref _parms, data);
                 _parms.pCallback = new NativeDefines.RfidReplyCallback(rfid.ReplyCallback);
                 _custom.ReadBuf = IntPtr.Zero;

@@ -184,6 +184,16 @@ namespace rfid_cs.Tests
 
             Assert.True(Write(reader, BankType.EPC, 2, "BEEF").Success);
             Assert.Equal("BEEF" + Epc1.Substring(4), Epcs(reader)[0]);
+
+            // Data that is not hex fails before the native call; the same objects still work after it.
+            var write = new rfid_TagWrite();
+            var blockWriter = new rfid_TagBlockWrite();
+            foreach (var job in new Func<string, RESPONSE_ERRCODE>[] { d => write.Execute(reader.Handle, parms, d), d => blockWriter.Execute(reader.Handle, parms, d) })
+            {
+                Assert.True(Access(() => job("11112222")).Success);
+                Assert.Throws<FormatException>(() => job("XYZ"));
+                Assert.True(Access(() => job("33334444")).Success);
+            }
         }
 
         [Fact]
