@@ -54,6 +54,7 @@ namespace rfid_cs
                 _parms.pCallback = new NativeDefines.RfidReplyCallback(rfid.ReplyCallback);
                 _custom.ReadBuf = IntPtr.Zero;
                 _custom.SuccessPacket = 0;
+                rfid.ReplyCallbackReturnCode = 0;
                 // The callback reports through this unmanaged copy of _custom, which is zeroed
                 // first so that a stale SuccessPacket cannot read as success.
                 _parms.custom = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NativeStructs.CUSTOM_PARMS)));
@@ -74,14 +75,13 @@ namespace rfid_cs
                 }
                 else
                 {
-                    // NoTagFound is only a starting value. The out parameter of TryParse
-                    // overwrites it even when parsing fails, so an unmatched
-                    // ReplyCallbackReturnCode yields the enum's default value, not NoTagFound.
+                    // NoTagFound stands when no access reply left an error code in
+                    // ReplyCallbackReturnCode, which is cleared before the native call.
                     DataReplyTagAccessErrorCode res = DataReplyTagAccessErrorCode.NoTagFound;
                     // Matching is by name: the callback code is turned to text and parsed as a
                     // DataReplyTagAccessErrorCode, so the two must share member names or numeric
                     // text.
-                    Enum.TryParse<DataReplyTagAccessErrorCode>(rfid.ReplyCallbackReturnCode.ToString(), out res);
+                    if (rfid.ReplyCallbackReturnCode != 0) Enum.TryParse<DataReplyTagAccessErrorCode>(rfid.ReplyCallbackReturnCode.ToString(), out res);
                     rfid.TriggerAccessResultEvent(new AccessResultEventArgs(null, null, ResultCodeConvert.ValueOf(res), ActionState.Write, parms.memoryBank, false));
                 }
                 return ret;
@@ -130,6 +130,7 @@ namespace rfid_cs
                 _parms.pCallback = new NativeDefines.RfidReplyCallback(rfid.ReplyCallback);
                 _custom.ReadBuf = IntPtr.Zero;
                 _custom.SuccessPacket = 0;
+                rfid.ReplyCallbackReturnCode = 0;
                 _parms.custom = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NativeStructs.CUSTOM_PARMS)));
                 Marshal.StructureToPtr(_custom, _parms.custom, false);
 
@@ -143,9 +144,8 @@ namespace rfid_cs
                 else
                 {
                     DataReplyTagAccessErrorCode res = DataReplyTagAccessErrorCode.NoTagFound;
-                    // Parsed by name like the write path; a code with no matching member yields
-                    // the enum's default.
-                    Enum.TryParse<DataReplyTagAccessErrorCode>(rfid.ReplyCallbackReturnCode.ToString(), out res);
+                    // Parsed like the write path; NoTagFound stands when no error code was left.
+                    if (rfid.ReplyCallbackReturnCode != 0) Enum.TryParse<DataReplyTagAccessErrorCode>(rfid.ReplyCallbackReturnCode.ToString(), out res);
                     rfid.TriggerAccessResultEvent(new AccessResultEventArgs(null, null, ResultCodeConvert.ValueOf(res), ActionState.Lock, BankType.File_Sys_Memory, false));
                 }
                 return ret;

@@ -125,15 +125,16 @@ namespace rfid_cs
                     uniLogger.I(TAG, $"Tag-Reply Inventory Status : {replyData.inventoryStatus.invState}");
                     result = (Byte)replyData.inventoryStatus.invState;
                     // The done event runs on a worker task so subscribers never block the native
-                    // callback. The error fields are cleared only after the event is built, so
-                    // errors that arrive before this status packet are included in it.
+                    // callback. The event is built and the error fields are cleared here, on the
+                    // callback thread, so errors that arrive before this status packet are included
+                    // in it and errors that arrive after it are kept for the next one.
+                    InventoryDoneEventArgs doneArgs = new InventoryDoneEventArgs(SystemErrorCode, OperationErrorAntennaID, OperationErrorCode);
+                    SystemErrorCode = 0;
+                    OperationErrorAntennaID = 0;
+                    OperationErrorCode = 0;
                     Task.Run(() =>
                     {
-                        TriggerInventoryDoneEvent(new InventoryDoneEventArgs(SystemErrorCode, OperationErrorAntennaID, OperationErrorCode));
-
-                        SystemErrorCode = 0;
-                        OperationErrorAntennaID = 0;
-                        OperationErrorCode = 0;
+                        TriggerInventoryDoneEvent(doneArgs);
                     });
                     // This re-enables tag reporting for the next inventory right away, without
                     // waiting for the worker task.
@@ -817,6 +818,7 @@ namespace rfid_cs
                 // so a request of 256 words or more cannot fit.
                 _custom.ReadBuf = Marshal.AllocHGlobal(rfid.ReadBufSize);
                 _custom.SuccessPacket = 0;
+                rfid.ReplyCallbackReturnCode = 0;
                 _parms.custom = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NativeStructs.CUSTOM_PARMS)));
                 Marshal.StructureToPtr(_custom, _parms.custom, false);
                 RESPONSE_ERRCODE result = NativeMethods.rfidTagRead(handle, ref _parms);
@@ -844,9 +846,9 @@ namespace rfid_cs
                 else
                 {
                     DataReplyTagAccessErrorCode tagAccessErrorCode = DataReplyTagAccessErrorCode.NoTagFound;
-                    // With no successful packet, the last callback code is reported as a tag
-                    // access error.
-                    Enum.TryParse(rfid.ReplyCallbackReturnCode.ToString(), out tagAccessErrorCode);
+                    // With no successful packet, the access reply's error code is reported as a tag
+                    // access error; with none, NoTagFound stands.
+                    if (rfid.ReplyCallbackReturnCode != 0) Enum.TryParse(rfid.ReplyCallbackReturnCode.ToString(), out tagAccessErrorCode);
 
                     rfid.TriggerAccessResultEvent(new AccessResultEventArgs(null, null, ResultCodeConvert.ValueOf(tagAccessErrorCode), ActionState.Read, parms.memoryBank));
                 }
@@ -913,6 +915,7 @@ namespace rfid_cs
                 _parms.pCallback = new NativeDefines.RfidReplyCallback(rfid.ReplyCallback);
                 _custom.ReadBuf = IntPtr.Zero;
                 _custom.SuccessPacket = 0;
+                rfid.ReplyCallbackReturnCode = 0;
                 _parms.custom = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NativeStructs.CUSTOM_PARMS)));
                 Marshal.StructureToPtr(_custom, _parms.custom, false);
                 RESPONSE_ERRCODE result = NativeMethods.rfidTagWrite(handle, ref _parms);
@@ -927,7 +930,7 @@ namespace rfid_cs
                 else
                 {
                     DataReplyTagAccessErrorCode tagAccessErrorCode = DataReplyTagAccessErrorCode.NoTagFound;
-                    Enum.TryParse(rfid.ReplyCallbackReturnCode.ToString(), out tagAccessErrorCode);
+                    if (rfid.ReplyCallbackReturnCode != 0) Enum.TryParse(rfid.ReplyCallbackReturnCode.ToString(), out tagAccessErrorCode);
 
                     rfid.TriggerAccessResultEvent(new AccessResultEventArgs(null, null, ResultCodeConvert.ValueOf(tagAccessErrorCode), ActionState.Write, parms.memoryBank));
                 }
@@ -983,6 +986,7 @@ namespace rfid_cs
                 _parms.pCallback = new NativeDefines.RfidReplyCallback(rfid.ReplyCallback);
                 _custom.ReadBuf = IntPtr.Zero;
                 _custom.SuccessPacket = 0;
+                rfid.ReplyCallbackReturnCode = 0;
                 _parms.custom = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NativeStructs.CUSTOM_PARMS)));
                 Marshal.StructureToPtr(_custom, _parms.custom, false);
                 RESPONSE_ERRCODE result = NativeMethods.rfidTagKill(handle, ref _parms);
@@ -996,7 +1000,7 @@ namespace rfid_cs
                 else
                 {
                     DataReplyTagAccessErrorCode tagAccessErrorCode = DataReplyTagAccessErrorCode.NoTagFound;
-                    Enum.TryParse(rfid.ReplyCallbackReturnCode.ToString(), out tagAccessErrorCode);
+                    if (rfid.ReplyCallbackReturnCode != 0) Enum.TryParse(rfid.ReplyCallbackReturnCode.ToString(), out tagAccessErrorCode);
 
                     rfid.TriggerAccessResultEvent(new AccessResultEventArgs(null, null, ResultCodeConvert.ValueOf(tagAccessErrorCode), ActionState.Kill, BankType.EPC));
                 }
