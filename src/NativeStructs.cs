@@ -82,7 +82,7 @@ namespace rfid_cs
             /// The marshaller always copies exactly 50 values, so the array must be created with 50
             /// elements before the struct is passed in.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = NativeDefines.MAX_SUPPORT_CHANNEL)]
             public uint[] frequency;
         };
 

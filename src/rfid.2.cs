@@ -42,7 +42,7 @@ namespace rfid_cs
                 _parms.wordLength = parms.wordLength;
                 // Room for wordLength 16-bit words, two bytes each; a wordLength of 3 allocates 6
                 // bytes. StrToWriteData is assumed to fill no more than this.
-                _parms.memoryData = Marshal.AllocHGlobal(_parms.wordLength * 2);
+                _parms.memoryData = Marshal.AllocHGlobal(_parms.wordLength * NativeDefines.BYTES_PER_WORD);
                 // The previous call's custom block is already freed; if StrToWriteData throws, the
                 // finally must not free it again.
                 _parms.custom = IntPtr.Zero;

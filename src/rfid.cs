@@ -179,7 +179,7 @@ namespace rfid_cs
             onePacketData.inventoryData.pc = SWAPENDIAN(onePacketData.inventoryData.pc);
             // The top 5 bits of PC give the EPC length in 16-bit words. For example, PC 0x3000
             // gives 0x3000 >> 11 = 6 words, which is 12 bytes.
-            epcLen = (byte)((onePacketData.inventoryData.pc >> 11) * 2);
+            epcLen = (byte)((onePacketData.inventoryData.pc >> 11) * NativeDefines.BYTES_PER_WORD);
             // Every byte after the header and the EPC is treated as TID or user data. With a
             // header of H bytes, a 12-byte EPC and length H+24, pcLen is 12.
             pcLen = (byte)(length - inventoryLen - epcLen);
@@ -315,7 +315,7 @@ namespace rfid_cs
                 // A hex digit string of four characters parses into the full 16-bit pattern, so
                 // "FFFF" is stored as -1.
                 tmpWord = Int16.Parse(new string(strbyte), System.Globalization.NumberStyles.HexNumber);
-                Marshal.WriteInt16(writeParms.memoryData, (int)i * 2, tmpWord);
+                Marshal.WriteInt16(writeParms.memoryData, (int)i * NativeDefines.BYTES_PER_WORD, tmpWord);
                 i++;
                 j += 4;
             }
@@ -335,7 +335,7 @@ namespace rfid_cs
 
             // The bit length is rounded up to whole bytes, so 20 bits gives (20 + 7) / 8 = 3
             // bytes.
-            uint bitCountToByteCount = (uint)(((selectParms.bitLength + 8 - 1) / 8));    //16 bit : 2 byte (safe operation)
+            uint bitCountToByteCount = (uint)(((selectParms.bitLength + NativeDefines.BITS_PER_BYTE - 1) / NativeDefines.BITS_PER_BYTE));    //16 bit : 2 byte (safe operation)
             selectParms.memoryData = Marshal.AllocHGlobal((int)bitCountToByteCount);
 
             i = j = 0;
@@ -494,7 +494,7 @@ namespace rfid_cs
 
     public class rfid_ModelName
     {
-        private byte[] _modelName = new byte[100];
+        private byte[] _modelName = new byte[NativeDefines.MAX_MODEL_NAME_LENGTH];
 
         /// <summary>
         /// Model Name
@@ -525,7 +525,7 @@ namespace rfid_cs
 
     public class rfid_SerialNumber
     {
-        private byte[] _serialNumber = new byte[100];
+        private byte[] _serialNumber = new byte[NativeDefines.MAX_SERIAL_NUMBER_LENGTH];
 
         public string SerialNumber
         {
@@ -580,7 +580,7 @@ namespace rfid_cs
     /// </summary>
     public class rfid_SdkVersion
     {
-        byte[] _version = new byte[100];
+        byte[] _version = new byte[NativeDefines.MAX_SDK_VERSION_LENGTH];
 
         public string Version
         {
@@ -830,7 +830,7 @@ namespace rfid_cs
                 {
                     // wordLength*2 bytes are taken from ReadBuf regardless of how many bytes the
                     // reply actually carried.
-                    int nLength = _parms.wordLength * 2;
+                    int nLength = _parms.wordLength * NativeDefines.BYTES_PER_WORD;
                     byte[] byteReadData = new byte[nLength];
                     Marshal.Copy(customData.ReadBuf, byteReadData, 0, nLength);
                     for (int i = 0; i < nLength; i++)
@@ -907,7 +907,7 @@ namespace rfid_cs
                 _parms.wordLength = parms.wordLength;
                 // This allocation is sized for StrToWriteData, which writes exactly wordLength*2
                 // bytes. It is freed in finally.
-                _parms.memoryData = Marshal.AllocHGlobal(_parms.wordLength * 2);
+                _parms.memoryData = Marshal.AllocHGlobal(_parms.wordLength * NativeDefines.BYTES_PER_WORD);
                 // The previous call's custom block is already freed; if StrToWriteData throws, the
                 // finally must not free it again.
                 _parms.custom = IntPtr.Zero;
