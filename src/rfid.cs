@@ -209,7 +209,7 @@ namespace rfid_cs
                 uniLogger.I(TAG, $"<ANTID><RSSI><PC><EPC><TID> : <0x{onePacketData.inventoryData.antId:X2}><0x{onePacketData.inventoryData.rssi:X4}><{onePacketData.inventoryData.pc:X4}><{epcString}><{tidString}>");
                 // EPC and TID are passed as the ASCII bytes of their hex text, not as raw bytes.
                 // The RSSI is reinterpreted as signed 16-bit.
-                TriggerTagReadEvent(new TagReadEventArgs(Encoding.ASCII.GetBytes(epcString.ToString()), Encoding.ASCII.GetBytes(tidString.ToString()), pc, (Int16)onePacketData.inventoryData.antId, 0, (int)(Int16)onePacketData.inventoryData.rssi, (Int16)0, true, 100));
+                TriggerTagReadEvent(new TagReadEventArgs(Encoding.ASCII.GetBytes(epcString.ToString()), Encoding.ASCII.GetBytes(tidString.ToString()), pc, onePacketData.inventoryData.antId, 0, (Int16)onePacketData.inventoryData.rssi, 0, true, 100));
             }
         }
 
@@ -246,7 +246,7 @@ namespace rfid_cs
                                     int nTagAccessSize = Marshal.SizeOf(typeof(NativeStructs.TagAccessData));
                                     // The read data is whatever follows the header. For a 4-word
                                     // read, length is sizeof(TagAccessData) + 8.
-                                    long nReadSize = (long)length - nTagAccessSize;
+                                    long nReadSize = length - nTagAccessSize;
                                     // The copy is refused if it would go past the reply or past
                                     // the ReadBufSize-byte buffer that TagRead allocates. A
                                     // refused copy leaves SuccessPacket unchanged.
@@ -291,7 +291,6 @@ namespace rfid_cs
             uint i, allocLen, j;
             char[] strbyte = new char[4];
             int remaineLen;
-            short tmpWord;
 
             i = j = 0;
             while (i < writeParms.wordLength)
@@ -314,8 +313,7 @@ namespace rfid_cs
                 }
                 // A hex digit string of four characters parses into the full 16-bit pattern, so
                 // "FFFF" is stored as -1.
-                tmpWord = Int16.Parse(new string(strbyte), System.Globalization.NumberStyles.HexNumber);
-                Marshal.WriteInt16(writeParms.memoryData, (int)i * NativeDefines.BYTES_PER_WORD, tmpWord);
+                Marshal.WriteInt16(writeParms.memoryData, (int)i * NativeDefines.BYTES_PER_WORD, Int16.Parse(new string(strbyte), System.Globalization.NumberStyles.HexNumber));
                 i++;
                 j += 4;
             }
@@ -331,7 +329,6 @@ namespace rfid_cs
             uint i, allocLen, j;
             char[] strbyte = new char[2];
             int remaineLen;
-            byte tmpByte;
 
             // The bit length is rounded up to whole bytes, so 20 bits gives (20 + 7) / 8 = 3
             // bytes.
@@ -354,8 +351,7 @@ namespace rfid_cs
                 {
                     str.CopyTo((int)j, strbyte, 0, 2);
                 }
-                tmpByte = byte.Parse(new string(strbyte), System.Globalization.NumberStyles.HexNumber);
-                Marshal.WriteByte(selectParms.memoryData, (int)i, tmpByte);
+                Marshal.WriteByte(selectParms.memoryData, (int)i, byte.Parse(new string(strbyte), System.Globalization.NumberStyles.HexNumber));
                 i++;
                 j += 2;
             }
