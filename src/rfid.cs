@@ -171,7 +171,7 @@ namespace rfid_cs
             // Marshal.Copy throws.
             onePacketData.inventoryData = ByteArrayToStructure<NativeStructs.InventoryData>(buffer);
             byte inventoryLen = (byte)Marshal.SizeOf(typeof(NativeStructs.InventoryData));
-            byte epcLen, pcLen;
+            byte epcLen, tidLen;
             StringBuilder epcString = new StringBuilder();
             StringBuilder tidString = new StringBuilder();
 
@@ -181,18 +181,18 @@ namespace rfid_cs
             // gives 0x3000 >> 11 = 6 words, which is 12 bytes.
             epcLen = (byte)((onePacketData.inventoryData.pc >> 11) * NativeDefines.BYTES_PER_WORD);
             // Every byte after the header and the EPC is treated as TID or user data. With a
-            // header of H bytes, a 12-byte EPC and length H+24, pcLen is 12.
-            pcLen = (byte)(length - inventoryLen - epcLen);
-            if ((inventoryLen + epcLen + pcLen) > length || buffer.Length < length)
+            // header of H bytes, a 12-byte EPC and length H+24, tidLen is 12.
+            tidLen = (byte)(length - inventoryLen - epcLen);
+            if ((inventoryLen + epcLen + tidLen) > length || buffer.Length < length)
             {
-                uniLogger.E(TAG, $"Parse Inventory buffer overrun : epcByte={inventoryLen}, epcLen={epcLen}, pcLen={pcLen}, length={length}, buffer.Length={buffer.Length}");
+                uniLogger.E(TAG, $"Parse Inventory buffer overrun : epcByte={inventoryLen}, epcLen={epcLen}, pcLen={tidLen}, length={length}, buffer.Length={buffer.Length}");
                 return;
             }
             for (i = 0; i < epcLen; i++)
             {
                 epcString.AppendFormat("{0:X2}", buffer[inventoryLen + i]);
             }
-            for (i = 0; i < pcLen; i++)
+            for (i = 0; i < tidLen; i++)
             {
                 tidString.AppendFormat("{0:X2}", buffer[inventoryLen + epcLen + i]);
             }
@@ -288,23 +288,23 @@ namespace rfid_cs
         /// </summary>
         internal static void StrToWriteData(ref NativeStructs.WriteParms writeParms, string str)
         {
-            uint i, allocLen, j;
+            uint i, copyLen, j;
             char[] strbyte = new char[4];
-            int remaineLen;
+            int remainLen;
 
             i = j = 0;
             while (i < writeParms.wordLength)
             {
-                remaineLen = str.Length - (int)j;
-                if (remaineLen < 4)
+                remainLen = str.Length - (int)j;
+                if (remainLen < 4)
                 {
                     // j is always a multiple of 4, so str.Length % 4 equals the number of
-                    // characters left in a partial group. When no characters remain, allocLen is 4
+                    // characters left in a partial group. When no characters remain, copyLen is 4
                     // and the group is all '0'.
-                    allocLen = (uint)(remaineLen > 0 ? (str.Length % 4) : 4);
+                    copyLen = (uint)(remainLen > 0 ? (str.Length % 4) : 4);
                     for (uint k = 0; k < 4; k++)
                     {
-                        strbyte[k] = (allocLen != 4 ? (k < allocLen ? str[(int)(j + k)] : '0') : '0');
+                        strbyte[k] = (copyLen != 4 ? (k < copyLen ? str[(int)(j + k)] : '0') : '0');
                     }
                 }
                 else
@@ -326,9 +326,9 @@ namespace rfid_cs
         /// </summary>
         internal static uint StrToSelectData(ref NativeStructs.SelectParms selectParms, string str)
         {
-            uint i, allocLen, j;
+            uint i, copyLen, j;
             char[] strbyte = new char[2];
-            int remaineLen;
+            int remainLen;
 
             // The bit length is rounded up to whole bytes, so 20 bits gives (20 + 7) / 8 = 3
             // bytes.
@@ -338,13 +338,13 @@ namespace rfid_cs
             i = j = 0;
             while (i < bitCountToByteCount)
             {
-                remaineLen = str.Length - (int)j;
-                if (remaineLen < 2)
+                remainLen = str.Length - (int)j;
+                if (remainLen < 2)
                 {
-                    allocLen = (uint)(remaineLen > 0 ? (str.Length % 2) : 2);
+                    copyLen = (uint)(remainLen > 0 ? (str.Length % 2) : 2);
                     for (uint k = 0; k < 2; k++)
                     {
-                        strbyte[k] = (allocLen != 2 ? (k < allocLen ? str[(int)(j + k)] : '0') : '0');
+                        strbyte[k] = (copyLen != 2 ? (k < copyLen ? str[(int)(j + k)] : '0') : '0');
                     }
                 }
                 else

@@ -64,10 +64,10 @@ namespace rfid_cs
                 byte[] fwBytes = File.ReadAllBytes(filename);
 
                 int fwBytesLeftLen = fwBytes.Length;
-                int temp = fwBytesLeftLen % NativeDefines.MAX_SENDFILE_SIZE;
+                int lastChunkLen = fwBytesLeftLen % NativeDefines.MAX_SENDFILE_SIZE;
                 // Percent per chunk; for 2500 bytes: 2500/1024 = 2, remainder 452 adds 1, so 100/3
                 // = 33.33. An empty file divides by zero and gives Infinity.
-                double progressUinit = 100.0 / ((fwBytesLeftLen / NativeDefines.MAX_SENDFILE_SIZE) + ((temp == 0) ? 0 : 1));
+                double progressUnit = 100.0 / ((fwBytesLeftLen / NativeDefines.MAX_SENDFILE_SIZE) + ((lastChunkLen == 0) ? 0 : 1));
 
                 resCode = NativeMethods.rfidStartFwFileTransfer(handle, filename, fwBytesLeftLen);
                 if (resCode != RESPONSE_ERRCODE.Success)
@@ -100,13 +100,13 @@ namespace rfid_cs
                     }
 
                     // Clamps because repeated rounding of the step can push the sum past 100.
-                    if (_progressRate + progressUinit > 100)
+                    if (_progressRate + progressUnit > 100)
                     {
                         ProgressRate = 100;
                     }
                     else
                     {
-                        ProgressRate += progressUinit;
+                        ProgressRate += progressUnit;
                     }
 
                     // Subtracts a full chunk even for the last, short one, leaving the count at or
