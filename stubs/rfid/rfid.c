@@ -16,7 +16,7 @@ enum { Success = 0, Busy = 1, Invalidparam = 2, Incorrlen = 0x81, Incorrcrc = 0x
 enum { IoSuccess = 0, IoFailed = -1 };
 /* DataReplyTagAccessErrorCode */
 enum { NoTagFound = 1, TagActionNotReply = 3, InvalidPassword = 4, ZeroKillPassword = 5 };
-/* LockState values from Lock on lock a bank; NoChanged leaves it. */
+/* LockState: Lock and PermaLock (3) lock a bank; NoChanged leaves it. */
 enum { Lock = 2, NoChanged = 4 };
 
 #define ANTENNAS 4
